@@ -1,0 +1,5 @@
+namespace Selsatia.TCP
+{
+    public delegate void InfoMessage(string _msg);
+    public delegate void LogMessage(string _msg);
+}
