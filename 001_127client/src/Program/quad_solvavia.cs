@@ -2,7 +2,6 @@ using System.Windows;
 using System.Windows.Controls;
 
 using hs_client_framework;
-using hs_client_framework.Data.Raw;
 using hs_client_framework.UI.Extension;
 using System;
 using System.Collections.Generic;
@@ -1189,7 +1188,7 @@ namespace hs_client_solvavia
             {
                 default:
                     break;
-                case RefreshType.Update:
+                case RefreshType.RoomList:
                     dataList?.setDataList(this.solvaviaSystem.getRoomList(this.selectedUser), 0, onSelectRoom, null, false);
                     break;
             }
