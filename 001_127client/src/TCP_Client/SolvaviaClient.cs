@@ -653,7 +653,7 @@ namespace Solvavia
         public void AssignRoomToUser(SolvaviaUser user, SolvaviaRoom room)
         {
             this.RoomList.Clear();
-            this.Send(string.Format("{0}:room:select:{1}", room.Identifier, user.Identifier));
+            this.Send(string.Format("{0}:room:select:{1}", user.Identifier, room.Identifier));
             this.Send(string.Format("menu:room:{1}", user.Identifier, room.Identifier));
             this.Send("menu:refresh");
         }

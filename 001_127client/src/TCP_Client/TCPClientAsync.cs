@@ -62,7 +62,8 @@ namespace Selsatia.TCP
         {
             if (_client != null)
             {
-                _client.Shutdown(SocketShutdown.Both);
+                if (_client.Connected)
+                    _client.Shutdown(SocketShutdown.Both);
                 _client.Close();
                 _client = null;
                 connectDone.Reset();
