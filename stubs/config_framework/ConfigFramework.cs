@@ -80,16 +80,12 @@ namespace de.oblavio_ha.config_framework
 
         public CGridFieldStandard(int id, string caption, string info, object owner, string propertyName)
         {
-            ID = id;
             Caption = caption;
-            Info = info;
             this.owner = owner;
             property = owner.GetType().GetProperty(propertyName);
         }
 
-        public int ID { get; private set; }
         public string Caption { get; private set; }
-        public string Info { get; private set; }
 
         public string Value
         {
@@ -108,21 +104,18 @@ namespace de.oblavio_ha.config_framework
     {
     }
 
-    // Link auf ein Objekt des Konfigurators; leer, bis der Benutzer eines zuweist
+    // Link auf ein Objekt des Konfigurators
     public class CPluginLinkCObject : CPluginLink
     {
-        public CHsBase Target { get; set; }
     }
 
     public class CPluginListItem
     {
         public CPluginListItem(int index, object tag)
         {
-            Index = index;
             Tag = tag;
         }
 
-        public int Index { get; private set; }
         public object Tag { get; private set; }
     }
 
@@ -153,15 +146,13 @@ namespace de.oblavio_ha.config_net.data
     // Kindelement eines Plug-ins: verweist auf das Objekt, das auf das Grid gezogen wurde
     public class CBaseItem
     {
-        private readonly CPluginLinkCObject link;
+        private readonly CHsBase item;
+        private readonly CPluginLinkCObject link = new CPluginLinkCObject();
 
         public CBaseItem(CHsBase item)
         {
-            Item = item;
-            link = new CPluginLinkCObject { Target = item };
+            this.item = item;
         }
-
-        public CHsBase Item { get; private set; }
 
         public void GetLinks(ref List<CPluginLink> links)
         {
@@ -170,7 +161,7 @@ namespace de.oblavio_ha.config_net.data
 
         public void AppendFields(CGridFields fields)
         {
-            fields.Fields.Add(new CGridFieldStandard(0, CQConfig.FW.Translate("#name"), "", Item, "Name"));
+            fields.Fields.Add(new CGridFieldStandard(0, CQConfig.FW.Translate("#name"), "", item, "Name"));
         }
     }
 }

@@ -153,7 +153,6 @@ namespace hs_client_framework
         // ein inaktiver Knopf ist abgeblendet und loest nichts aus
         public bool _active
         {
-            get { return active; }
             set { active = value; Opacity = value ? 1 : 0.4; }
         }
 

@@ -159,6 +159,7 @@ namespace hs_client_solvavia
         private Solvavia_QuadListe dataList = null;
 
         private AudioSystem solvaviaSystem = null;
+        private SolvaviaSystemViewModel solvaviaSystemViewModel = null;
 
         private Solvavia.SolvaviaUser selectedUser = null;
 
@@ -181,6 +182,7 @@ namespace hs_client_solvavia
             solvaviaSystem = new AudioSystem();
             solvaviaSystem.OnRefresh = solvaviaSystemStateChanged;
             solvaviaSystem.RoomListChanged += RoomListChanged;
+            solvaviaSystemViewModel = new SolvaviaSystemViewModel(solvaviaSystem);
         }
 
         public void init(int id, string title)
@@ -269,6 +271,9 @@ namespace hs_client_solvavia
                                     break;
                                 case "btn_sourcelist":
                                     btnSourcelistData = new CButtonData(reader);
+                                    break;
+                                case "btn_volume":
+                                    btnVolumeData = new CButtonData(reader);
                                     break;
                                 case "txt_user":
                                     textUserData = new CTextData(reader);
@@ -463,6 +468,10 @@ namespace hs_client_solvavia
                 container.Children.Add(canvasList);
                 canvasList.Visibility = Visibility.Hidden;
 
+                groupVolume = new GroupVolume(groupVolumeData);
+                groupVolume.Hide();
+                container.Children.Add(groupVolume);
+
                 display.Children.Add(container);
                 uiMode = Mode.Normal;
 
@@ -479,6 +488,7 @@ namespace hs_client_solvavia
                     solvaviaSystem.client.Connect(ipAddress, port);
                 }
 
+                solvaviaSystemViewModel.AssignVolumeView(groupVolume);
                 solvaviaSystem.Update();
             }
             catch (Exception e)
@@ -500,6 +510,8 @@ namespace hs_client_solvavia
 
             try
             {
+                solvaviaSystemViewModel.ReleaseVolumeView();
+
                 if (null != groupVolume)
                 {
                     groupVolume.Clear();
@@ -633,7 +645,7 @@ namespace hs_client_solvavia
             Solvavia.SolvaviaUser user = this.solvaviaSystem.GetUserByIndex(_clickLine);
             if (null != user)
             {
-                this.solvaviaSystem.SelectUser(user);
+                this.solvaviaSystemViewModel.AssignUser(user);
                 this.selectedUser = user;
 
                 this.textUser._text = this.selectedUser.ToString();
@@ -687,7 +699,7 @@ namespace hs_client_solvavia
             }
             else
             {
-                Solvavia_ListeDataItem item = dataList.ItemAtIndex(_topLine + _clickLine);
+                Solvavia_ListeDataItem item = dataList.ItemAtIndex(_clickLine);
                 if (null != item)
                 {
                     this.solvaviaSystem.BrowseList(item);

@@ -8,6 +8,7 @@ namespace hs_client_solvavia
         private AudioSystem solvaviaSystem;
         private GroupVolume volumeView;
         private SolvaviaUser user;
+        private bool isFilling;
 
         internal SolvaviaSystemViewModel(AudioSystem vs)
         {
@@ -46,6 +47,18 @@ namespace hs_client_solvavia
             {
                 foreach (SolvaviaRoom room in roomList)
                 {
+                    int id = int.Parse(room.Identifier);
+
+                    // RegisterVolumeChanged meldet die Lautstaerke des neuen Rahmens sofort: das Fuellen sendet nichts
+                    this.isFilling = true;
+                    this.volumeView.AppendVolume(id, room.Name, (frame, volume) =>
+                    {
+                        if (!this.isFilling)
+                            this.solvaviaSystem.client.SetRoomVolume(room, volume);
+                    });
+                    this.isFilling = false;
+
+                    this.volumeView.ChangeVolume(id, room.Volume);
                 }
             }
         }

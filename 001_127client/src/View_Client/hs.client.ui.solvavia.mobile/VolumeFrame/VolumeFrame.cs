@@ -167,11 +167,13 @@ namespace hs_client_solvavia
 		private void onClickVolumeDown()
 		{
 			this.Volume -= 5;
+			this.onClickVolume(this.Volume);
 		}
 
 		private void onClickVolumeUp()
 		{
 			this.Volume += 5;
+			this.onClickVolume(this.Volume);
         }
         #endregion -------------------- clicks -------------------------
 
