@@ -122,11 +122,13 @@ namespace Solvavia.Tests
         }
 
         [Fact]
-        public void VolumeStartsAtTheServersValueStaysWithin0To40AndMuteToggles()
+        public void VolumeStartsAtTheSelectedUsersRoomStaysWithin0To40AndMuteToggles()
         {
             SolvaviaUser anna = SelectAnna();
             Receive(Rooms);
-            Receive("{'window':'7','opcode':'slider','text':'Volume','action':'3:room:volume:set','pos':'25'}");
+            // Annas Raum ist der erste (power_green), nicht der letzte in der Liste
+            Receive("{'window':'7','opcode':'slider','text':'Volume','action':'1:room:volume:set','pos':'25'}|" +
+                "{'window':'7','opcode':'slider','text':'Volume','action':'3:room:volume:set','pos':'12'}");
 
             system.VolumeUp();
             Assert.Equal(new[] { "101:room:volume:set:26" }, Commands(1));

@@ -136,6 +136,22 @@ namespace Solvavia.Tests
         }
 
         [Fact]
+        public void AnEmptyImageStaysEmptyAndARelativeOneGetsTheServersLocation()
+        {
+            Receive("{'window':'3','opcode':'prepare','url':'http://127.0.0.1:8080/','item_count':'1'}",
+                "{'window':'3','opcode':'player','item_id':'0','action':'101:source:12','icons':'11111','pause':'no','repeat':'no','shuffle':'no','line_1':'T','line_2':'A','service':'music'}",
+                "{'window':'3','opcode':'action','item_id':'1','text':'Eins','image':'','info':'','icon':'pictures/play_white.png','action':'101:jump:1'}",
+                "{'window':'3','opcode':'publish'}",
+                "{'window':'4','opcode':'path','text':'Radio'}",
+                "{'window':'4','opcode':'action','text':'Sender 1','image':'','action':'main_plugin:home:0:1','state':'0','info':'','icon':'','icon_action':''}",
+                "{'window':'4','opcode':'action','text':'Sender 2','image':'pictures/r2.png','action':'main_plugin:home:0:2','state':'0','info':'','icon':'','icon_action':''}",
+                "{'window':'4','opcode':'publish'}");
+
+            Assert.Equal("", client.CurrentSource.CoverURL);
+            Assert.Equal(new[] { "", "http://127.0.0.1:8080/pictures/r2.png" }, client.Browser.BrowserObjects.Select(b => b.CoverURL));
+        }
+
+        [Fact]
         public void ALineSplitAcrossTwoReceivesIsParsedOnce()
         {
             int changes = 0;

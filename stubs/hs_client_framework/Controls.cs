@@ -78,10 +78,10 @@ namespace hs_client_framework
             }
         }
 
-        // zeigt nur den linken Teil des Icons (z.B. Lautstaerke-Balken), Wert in Prozent
+        // zeigt nur den linken Teil des Icons (z.B. Lautstaerke-Balken), Wert in Prozent, auf 0..100 begrenzt
         public double _percentFromLeft
         {
-            set { Clip = new RectangleGeometry(new Rect(0, 0, Width * value / 100, Height)); }
+            set { Clip = new RectangleGeometry(new Rect(0, 0, Width * Math.Max(0, Math.Min(100, value)) / 100, Height)); }
         }
     }
 

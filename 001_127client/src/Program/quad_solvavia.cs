@@ -487,6 +487,7 @@ namespace hs_client_solvavia
                 {
                     solvaviaSystem.client.Connect(ipAddress, port);
                 }
+                onConnectedStateChanged(this, solvaviaSystem.client.IsConnected());
 
                 solvaviaSystemViewModel.AssignVolumeView(groupVolume);
                 solvaviaSystem.Update();

@@ -83,7 +83,7 @@ namespace Solvavia
             get
             {
                 Uri result;
-                if (Uri.TryCreate(coverURL, UriKind.Absolute, out result))
+                if (string.IsNullOrEmpty(coverURL) || Uri.TryCreate(coverURL, UriKind.Absolute, out result))
                 {
                     return coverURL;
                 }
@@ -392,7 +392,7 @@ namespace Solvavia
             get
             {
                 Uri result;
-                if (Uri.TryCreate(coverURL, UriKind.Absolute, out result))
+                if (string.IsNullOrEmpty(coverURL) || Uri.TryCreate(coverURL, UriKind.Absolute, out result))
                 {
                     return coverURL;
                 }

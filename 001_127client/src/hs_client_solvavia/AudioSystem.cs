@@ -664,10 +664,13 @@ namespace hs_client_solvavia
 
         private List<SolvaviaRoom> getRoomListByUser(SolvaviaUser user)
         {
+            List<SolvaviaRoom> roomList = new List<SolvaviaRoom>();
             foreach (SolvaviaRoom room in client.RoomList)
             {
+                if (room.PowerState == PowerState.Mine)
+                    roomList.Add(room);
             }
-            return this.client.RoomList;
+            return roomList;
         }
 
         #endregion

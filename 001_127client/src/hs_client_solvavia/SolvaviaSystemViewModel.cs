@@ -34,11 +34,22 @@ namespace hs_client_solvavia
         {
             volumeView = vView;
             this.solvaviaSystem.RoomListChanged += new RoomListChangedEventHandler(onRoomListChanged);
+            this.solvaviaSystem.VolumeChanged += new ValueChangedEventHandler(onVolumeChanged);
             UpdateVolume();
         }
         internal void ReleaseVolumeView()
         {
             this.solvaviaSystem.RoomListChanged -= new RoomListChangedEventHandler(onRoomListChanged);
+            this.solvaviaSystem.VolumeChanged -= new ValueChangedEventHandler(onVolumeChanged);
+        }
+
+        // Fenster 7 bringt die Lautstaerken der Raeume: an die Rahmen weitergeben
+        void onVolumeChanged(object sender, int value)
+        {
+            foreach (SolvaviaRoom room in this.solvaviaSystem.client.RoomList)
+            {
+                this.volumeView.ChangeVolume(int.Parse(room.Identifier), room.Volume);
+            }
         }
 
         void onRoomListChanged(AudioSystem sender, List<SolvaviaRoom> roomList)
