@@ -77,13 +77,20 @@ namespace Solvavia.Tests
         [Fact]
         public void TheClientReceivesTheServersLinesAndRefreshesUntilItIsFinalized()
         {
-            server.Send(Encoding.UTF8.GetBytes(ServerLines.Of(Users.Split('|'))));
+            int pages = 0;
+            system.client.BrowseListChanged += () => pages++;
+            server.Send(Encoding.UTF8.GetBytes(ServerLines.Of(Users.Split('|')) + ServerLines.Of("{'window':'4','opcode':'path','text':'Home'}", "{'window':'4','opcode':'publish'}")));
             Stopwatch wait = Stopwatch.StartNew();
-            while (system.client.UserList.Count < 2 && wait.ElapsedMilliseconds < 5000)
+            while (pages < 1 && wait.ElapsedMilliseconds < 5000)
             {
                 Thread.Sleep(20);
             }
             Assert.Equal(new[] { "Anna", "Ben" }, system.client.UserList.Select(u => u.Name));
+
+            // schliesst der Server seine Seite, kommt nichts ein zweites Mal an
+            server.Shutdown(SocketShutdown.Send);
+            Thread.Sleep(300);
+            Assert.Equal(1, pages);
 
             system.Update();
             Assert.Equal(new[] { "menu:refresh" }, Commands(1));
@@ -218,6 +225,7 @@ namespace Solvavia.Tests
 
             // wie show: der Client, dessen Verbindung fehlschlug, verbindet sich neu
             SolvaviaClient client = new SolvaviaClient();
+            Assert.False(client.IsConnected());
             client.Connect("127.0.0.1", port);
             Assert.False(client.IsConnected());
             listener = new TcpListener(IPAddress.Loopback, port);
@@ -225,6 +233,19 @@ namespace Solvavia.Tests
             client.Connect("127.0.0.1", port);
             Assert.True(client.IsConnected());
             client.Disconnect();
+            Assert.False(client.IsConnected());
+            listener.Stop();
+
+            // die Warteschlange des Servers ist voll: ein weiterer Client und ein neues Connect ohne
+            // Disconnect warten auf die eigene Verbindung, die nicht zustande kommt
+            listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start(0);
+            port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            TCPClientAsync first = new TCPClientAsync();
+            Assert.True(first.Connect("127.0.0.1", port));
+            Assert.False(new TCPClientAsync().Connect("127.0.0.1", port));
+            Assert.False(first.Connect("127.0.0.1", port));
+            first.Disconnect();
             listener.Stop();
         }
     }

@@ -1,7 +1,7 @@
 using System.Linq;
 using Xunit;
 
-// Die Tests teilen statischen Zustand (SolvaviaClient.serverLocation, die Wait-Handles von TCPClientAsync)
+// Die Tests teilen statischen Zustand (SolvaviaClient.serverLocation)
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 namespace Solvavia.Tests

@@ -86,7 +86,10 @@ namespace Solvavia.Tests
             client.CurrentCoverChanged += () => cover++;
             client.CurrentPlaylistChanged += () => playlist++;
 
-            Receive("{'window':'3','opcode':'prepare','url':'http://127.0.0.1:8080/','item_count':'2'}",
+            // Fenster 3 vor dem ersten player: kein Fehler, kein Ereignis, die folgenden Zeilen gelten
+            Receive("{'window':'3','opcode':'action','item_id':'1','text':'Eins','image':'','info':'','icon':'pictures/play_white.png','action':'101:jump:1'}",
+                "{'window':'3','opcode':'publish'}",
+                "{'window':'3','opcode':'prepare','url':'http://127.0.0.1:8080/','item_count':'2'}",
                 "{'window':'3','opcode':'player','item_id':'0','action':'101:source:12','icons':'10101','pause':'no','repeat':'yes','shuffle':'no','line_1':'Titel','line_2':'Kuenstler','line_3':'Album','service':'airable.tidal'}",
                 "{'window':'3','opcode':'action','item_id':'1','text':'Eins','image':'covers/1.png','info':'A','icon':'','action':'101:jump:1'}",
                 "{'window':'3','opcode':'action','item_id':'2','text':'Zwei','image':'http://cdn/2.png','info':'B','icon':'pictures/play_white.png','action':'101:jump:2'}",

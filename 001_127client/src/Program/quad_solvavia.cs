@@ -994,6 +994,12 @@ namespace hs_client_solvavia
                 canvasAmplifier = null;
             }
 
+            clearIconVector(c, iconConnected);
+            iconConnected = null;
+
+            clearIconVector(c, iconDisconnected);
+            iconDisconnected = null;
+
             c.Children.Clear();
         }
         /*- /* -- -- ---- -------- ------------   -------------
@@ -1100,7 +1106,7 @@ namespace hs_client_solvavia
             switch (uiMode)
             { 
                 case Mode.Normal:
-                    designNormal.ResizePlayer(groupVolume);
+                    designNormal.ResizeVolume(groupVolume);
                     this.groupVolume.Show();
                     break;
                 case Mode.HalfScreen:

@@ -536,7 +536,7 @@ namespace Solvavia
 
         internal bool IsConnected()
         {
-            return this.tcpClient.IsConnected();
+            return this.tcpClient != null && this.tcpClient.IsConnected();
         }
 
         internal void Send(string cmd)
@@ -823,12 +823,12 @@ namespace Solvavia
                             track2.updateTrack(track);
                         }
                     }
-                    if (track.Selected)
+                    if (track.Selected && CurrentSource != null)
                         CurrentCoverChanged?.Invoke();
                 }
                 else if (w.window == "3" && w.opcode == "publish")
                 {
-                    if (CurrentSource.Playlist.Count() == playlistItemCount)
+                    if (CurrentSource != null && CurrentSource.Playlist.Count() == playlistItemCount)
                         CurrentPlaylistChanged?.Invoke();
                 }
 

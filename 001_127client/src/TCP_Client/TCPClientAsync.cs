@@ -9,7 +9,7 @@ namespace Selsatia.TCP
     public class TCPClientAsync
     {
         // ManualResetEvent instances signal completion.  
-        private static ManualResetEvent connectDone =
+        private ManualResetEvent connectDone =
             new ManualResetEvent(false);
         private static ManualResetEvent sendDone =
             new ManualResetEvent(false);
@@ -47,6 +47,9 @@ namespace Selsatia.TCP
             IPAddress ipAddress = IPAddress.Parse(_host);
             IPEndPoint remoteEP = new IPEndPoint(ipAddress, _port);
 
+            // Close a previous socket and reset its signal.
+            Disconnect();
+
             // Create a TCP/IP socket.  
             _client = new Socket(AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
 
@@ -76,7 +79,7 @@ namespace Selsatia.TCP
         /// <returns></returns>
         public bool IsConnected()
         {
-            return _client.Connected;
+            return _client != null && _client.Connected;
         }
 
         private void ConnectCallback(IAsyncResult ar)
@@ -139,12 +142,16 @@ namespace Selsatia.TCP
 
                 if (bytesRead > 0)
                 {
-                    // There might be more data, so store the data received so far.  
-                    String resp = Encoding.UTF8.GetString(state.buffer, 0, bytesRead);
-                    state.sb.Append(resp);
+                    // There might be more data: the decoder keeps a character split between two reads.
+                    char[] chars = new char[state.decoder.GetCharCount(state.buffer, 0, bytesRead)];
+                    state.decoder.GetChars(state.buffer, 0, bytesRead, chars, 0);
+                    String resp = new String(chars);
 
+                    // Hand the data on, or store it while nobody listens.
                     if (OnReceive != null)
                         OnReceive(resp);
+                    else
+                        state.sb.Append(resp);
 
                     // Get the rest of the data.
                     if (client != null)
@@ -223,5 +230,6 @@ namespace Selsatia.TCP
         public const int BufferSize = 64 * 1024; // 64 kb
         public byte[] buffer = new byte[BufferSize];
         public StringBuilder sb = new StringBuilder();
+        public Decoder decoder = Encoding.UTF8.GetDecoder();
     }
 }

@@ -358,9 +358,13 @@ namespace hs_client_solvavia
             {
                 dispatcherObject.Dispatcher.Invoke(CoverArtUrlChanged, this, metaData.CoverArtURL);
             }
-            if (CoverArtUrlChanged != null)
+            if (TitleChanged != null)
             {
-                dispatcherObject.Dispatcher.Invoke(CoverArtUrlChanged, this, metaData.CoverArtURL);
+                dispatcherObject.Dispatcher.Invoke(TitleChanged, this, metaData.Title);
+            }
+            if (SubTitleChanged != null)
+            {
+                dispatcherObject.Dispatcher.Invoke(SubTitleChanged, this, metaData.SubTitle);
             }
         }
 

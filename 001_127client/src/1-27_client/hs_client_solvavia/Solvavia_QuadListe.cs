@@ -580,7 +580,7 @@ namespace hs_client_solvavia
             try
             {
                 canBack = _canBack;
-                if (dataList != null)
+                if (dataList != null && dataList != _dataList)
                 {
                     dataList.Clear();
                     dataList = null;
@@ -594,7 +594,7 @@ namespace hs_client_solvavia
                 onActionClickCallback = _onActionClickCallback;
                 if (dataList != null)
                 {
-                    scrollBar.calcSize(rowList.Count, dataList.Count);
+                    scrollBar?.calcSize(rowList.Count, dataList.Count);
                     scrollTo();
                 }
             }
@@ -750,7 +750,10 @@ namespace hs_client_solvavia
                     btnTreeBack._active = canBack;
                 }
 
-                scrollBar._pos = dataTopPos;
+                if (scrollBar != null)
+                {
+                    scrollBar._pos = dataTopPos;
+                }
             }
             catch (Exception ex)
             {

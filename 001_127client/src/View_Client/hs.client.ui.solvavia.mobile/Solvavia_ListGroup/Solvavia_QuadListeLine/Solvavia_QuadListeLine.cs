@@ -397,7 +397,8 @@ namespace hs_client_solvavia
 					myIconAction._icon = _data.myActionIcon;
 				}
 
-                if (!string.IsNullOrEmpty(_data.myImageName))
+                System.Uri imageUri;
+                if (System.Uri.TryCreate(_data.myImageName, System.UriKind.Absolute, out imageUri))
                 {
                     //Hide the icon, show the image
 
@@ -407,7 +408,7 @@ namespace hs_client_solvavia
                     }
                     if (thumbnailImage != null)
                     {
-                        System.Windows.Media.Imaging.BitmapImage bi = new System.Windows.Media.Imaging.BitmapImage(new System.Uri(_data.myImageName));
+                        System.Windows.Media.Imaging.BitmapImage bi = new System.Windows.Media.Imaging.BitmapImage(imageUri);
                         thumbnailImage.Source = bi;
 
                     }
