@@ -199,7 +199,7 @@ namespace Solvavia
         {
             //extract identifier out of action-string
             String id = u.action.Split(':').Last();
-            return new SolvaviaUser(id, u.text, (u.state == "1") ? true : false, u.info);
+            return new SolvaviaUser(id, u.text, u.state == "1", u.info);
         }
 
         public override string ToString()
@@ -588,7 +588,7 @@ namespace Solvavia
         {
             this.RoomList.Clear();
             this.Send(string.Format("menu:user:{0}", user.Identifier));
-            this.Send(string.Format("menu:refresh"));
+            this.Send("menu:refresh");
         }
 
         //general command to control a specific track
@@ -734,7 +734,7 @@ namespace Solvavia
                 //"0": {"window":"0","opcode":"action","text":"6. Et","image":"","action":"player:room:select:6","state":"0","info":"","icon":"","icon_action":""}
                 if (w.window == "0" && w.opcode == "action")
                 {
-                    SolvaviaUser user = (SolvaviaUser)fastJSON.JSON.ToObject<SolvaviaIntermediateObject>(vox_string);
+                    SolvaviaUser user = fastJSON.JSON.ToObject<SolvaviaIntermediateObject>(vox_string);
                     if (!UserList.Contains(user))
                     {
                         UserList.Add(user);
@@ -769,7 +769,7 @@ namespace Solvavia
                 //"1": {"window":"1","opcode":"action","text":"Arbeitszimmer","action":"101:room:select:3","state":"0","info":"","icon":"pictures/power_white.png","icon_action":"icon"}
                 else if (w.window == "1" && w.opcode == "action")
                 {
-                    SolvaviaRoom room = (SolvaviaRoom)fastJSON.JSON.ToObject<SolvaviaIntermediateObject>(vox_string);
+                    SolvaviaRoom room = fastJSON.JSON.ToObject<SolvaviaIntermediateObject>(vox_string);
                     if (!RoomList.Contains(room))
                     {
                         RoomList.Add(room);
@@ -803,13 +803,13 @@ namespace Solvavia
                 }
                 else if (w.window == "3" && w.opcode == "player")
                 {
-                    CurrentSource = (SolvaviaSource)fastJSON.JSON.ToObject<SolvaviaIntermediateObject>(vox_string);
+                    CurrentSource = fastJSON.JSON.ToObject<SolvaviaIntermediateObject>(vox_string);
                     CurrentSource.updateSource(fastJSON.JSON.ToObject<Window3Player>(vox_string));
                     CurrentSourceChanged?.Invoke(); //A player is selected
                 }
                 else if (w.window == "3" && w.opcode == "action")
                 {
-                    SolvaviaTrack track = (SolvaviaTrack)fastJSON.JSON.ToObject<Window3Action>(vox_string);
+                    SolvaviaTrack track = fastJSON.JSON.ToObject<Window3Action>(vox_string);
                     if (CurrentSource != null)
                     {
                         track.Stream = CurrentSource.Stream;
@@ -845,7 +845,7 @@ namespace Solvavia
                 //{"window":"4","opcode":"action","text":"Internet Radio","info":"5 item(s)","icon":"","icon_action":"main_plugin:home:menu_7439_0:141"}
                 else if (w.window == "4" && w.opcode == "action")
                 {
-                    SolvaviaBrowserObject browserObject = (SolvaviaBrowserObject)fastJSON.JSON.ToObject<SolvaviaIntermediateObject>(vox_string);
+                    SolvaviaBrowserObject browserObject = fastJSON.JSON.ToObject<SolvaviaIntermediateObject>(vox_string);
                     if (!Browser.BrowserObjects.Contains(browserObject))
                     {
                         Browser.BrowserObjects.Add(browserObject);

@@ -322,7 +322,6 @@ namespace hs_client_solvavia
 
         private void show_list(Canvas _display, Boolean _isTree, CButtonData _dataBtnAction, Boolean _isFullList, Boolean _isDoubleLine, int lines, double top)
         {
-            double top1 = top;
             try
             {
                 Solvavia_QuadListeHeader header = null;
@@ -355,7 +354,7 @@ namespace hs_client_solvavia
                     aLines = new CIconVector[lines];
                     for (int i = 0; i < lines; i++)
                     {
-                        aLines[i] = new CIconVector(header.lineData.myIcoBgName, header.lineData.myLeft, (int)top1 + (i * header.lineData.myOffset), header.lineData.myWidth, header.lineData.myHeight);
+                        aLines[i] = new CIconVector(header.lineData.myIcoBgName, header.lineData.myLeft, (int)top + (i * header.lineData.myOffset), header.lineData.myWidth, header.lineData.myHeight);
                         aLines[i].run(_display);
                     }
                 }
@@ -364,7 +363,7 @@ namespace hs_client_solvavia
                     for (int i = 0; i < lines; i++)
                     {
                         Solvavia_QuadListeLine item = new Solvavia_QuadListeLine(header.rowData, i, _dataBtnAction);
-                        item.Top(top1 + (i * header.rowData.myOffset));
+                        item.Top(top + (i * header.rowData.myOffset));
                         rowList.Add(item);
                         _display.Children.Add(item);
                         item.setLineClick(new Solvavia_QuadListeLine.DelegateOnClick(onLineClick), i);
@@ -373,9 +372,7 @@ namespace hs_client_solvavia
                     }
                 }
 
-                double y = 0;
-                y = btnHeight;
-                y = _display.Height - y;
+                double y = _display.Height - btnHeight;
                 if (_isTree)
                 {
                     btnTreeTop = CButton.create(listeData.dataBtnTreeTop, _display, onTop);
@@ -399,7 +396,7 @@ namespace hs_client_solvavia
 
                 if (header?.dataScrollBar != null)
                 {
-                    scrollBar = new Solvavia_PanelScroll(_display, top1, btnNextLine.Height, header.dataScrollBar);
+                    scrollBar = new Solvavia_PanelScroll(_display, top, btnNextLine.Height, header.dataScrollBar);
                     _display.Children.Add(scrollBar);
                     scrollBar.run();
                 }
@@ -473,9 +470,7 @@ namespace hs_client_solvavia
                         header = listeData.dataHeaderSubSingle;
                     }
                 }
-                double height = 0;
-                height = btnHeight;
-                var cnt = (int)((_display.Height - height) / header.lineData.myHeight);
+                var cnt = (int)((_display.Height - btnHeight) / header.lineData.myHeight);
                 show_list(_display, _isTree, _dataBtnAction, _isFullList, _isDoubleLine, cnt, 0);
             }
             catch (Exception ex)

@@ -67,9 +67,9 @@ namespace hs_client_solvavia
 		{
 			try
 			{
-                myIconBg = CIconVector.create("", (int)rowData.myWidth, (int)rowData.myHeight, this);
+                myIconBg = CIconVector.create("", rowData.myWidth, rowData.myHeight, this);
 
-                myIconDown = CIconVector.create(rowData.myIconDownName, (int)rowData.myWidth, (int)rowData.myHeight, this);
+                myIconDown = CIconVector.create(rowData.myIconDownName, rowData.myWidth, rowData.myHeight, this);
 				myIconDown.Visibility = Visibility.Collapsed;
 
 				//-- create action button

@@ -1381,7 +1381,7 @@ namespace hs_client_solvavia
         {
             if (null != volumeSliderPos)
             {
-                volumeSliderPos._percentFromLeft = (double)value;
+                volumeSliderPos._percentFromLeft = value;
             }
         }
 
