@@ -432,8 +432,8 @@ namespace Solvavia
             //"icon":"pictures/play_white.png"
             //"action":"mc:dev:play:84" optionally this is again =selectThis
             bool playing = t.icon.Equals("pictures/play_white.png");
-            int I = int.Parse(t.item_id); // e.g. 0-19, end is 0
-            return new SolvaviaTrack(playing, I, t.text, t.info, t.action, t.image);
+            int index = int.Parse(t.item_id); // e.g. 0-19, end is 0
+            return new SolvaviaTrack(playing, index, t.text, t.info, t.action, t.image);
         }
 
         public override bool Equals(object obj)
@@ -725,16 +725,16 @@ namespace Solvavia
 			}
 
 			//Parse the json 
-			foreach (string vox_string in res)
+			foreach (string jsonLine in res)
             {
                 //Parse the intermediate object with all information
-                SolvaviaIntermediateWindow w = fastJSON.JSON.ToObject<SolvaviaIntermediateWindow>(vox_string);
+                SolvaviaIntermediateWindow w = fastJSON.JSON.ToObject<SolvaviaIntermediateWindow>(jsonLine);
 
                 //"0": {"window":"0","opcode":"prepare","item_count":"3"}
                 //"0": {"window":"0","opcode":"action","text":"6. Et","image":"","action":"player:room:select:6","state":"0","info":"","icon":"","icon_action":""}
                 if (w.window == "0" && w.opcode == "action")
                 {
-                    SolvaviaUser user = fastJSON.JSON.ToObject<SolvaviaIntermediateObject>(vox_string);
+                    SolvaviaUser user = fastJSON.JSON.ToObject<SolvaviaIntermediateObject>(jsonLine);
                     if (!UserList.Contains(user))
                     {
                         UserList.Add(user);
@@ -769,7 +769,7 @@ namespace Solvavia
                 //"1": {"window":"1","opcode":"action","text":"Arbeitszimmer","action":"101:room:select:3","state":"0","info":"","icon":"pictures/power_white.png","icon_action":"icon"}
                 else if (w.window == "1" && w.opcode == "action")
                 {
-                    SolvaviaRoom room = fastJSON.JSON.ToObject<SolvaviaIntermediateObject>(vox_string);
+                    SolvaviaRoom room = fastJSON.JSON.ToObject<SolvaviaIntermediateObject>(jsonLine);
                     if (!RoomList.Contains(room))
                     {
                         RoomList.Add(room);
@@ -786,7 +786,7 @@ namespace Solvavia
                 //{"window":"2","opcode":"slider","text":"Balance","action":"1:room:balance:set","pos":"100"}
                 else if (w.window == "2" && w.opcode == "slider")
                 {
-                    SolvaviaIntermediateSlider slider = fastJSON.JSON.ToObject<SolvaviaIntermediateSlider>(vox_string);
+                    SolvaviaIntermediateSlider slider = fastJSON.JSON.ToObject<SolvaviaIntermediateSlider>(jsonLine);
                     SolvaviaRoom room = RoomList.Find(r => r.Identifier.Equals(slider.action.Split(':').First()));
                     if (room != null)
                     {
@@ -803,13 +803,13 @@ namespace Solvavia
                 }
                 else if (w.window == "3" && w.opcode == "player")
                 {
-                    CurrentSource = fastJSON.JSON.ToObject<SolvaviaIntermediateObject>(vox_string);
-                    CurrentSource.updateSource(fastJSON.JSON.ToObject<Window3Player>(vox_string));
+                    CurrentSource = fastJSON.JSON.ToObject<SolvaviaIntermediateObject>(jsonLine);
+                    CurrentSource.updateSource(fastJSON.JSON.ToObject<Window3Player>(jsonLine));
                     CurrentSourceChanged?.Invoke(); //A player is selected
                 }
                 else if (w.window == "3" && w.opcode == "action")
                 {
-                    SolvaviaTrack track = fastJSON.JSON.ToObject<Window3Action>(vox_string);
+                    SolvaviaTrack track = fastJSON.JSON.ToObject<Window3Action>(jsonLine);
                     if (CurrentSource != null)
                     {
                         track.Stream = CurrentSource.Stream;
@@ -845,7 +845,7 @@ namespace Solvavia
                 //{"window":"4","opcode":"action","text":"Internet Radio","info":"5 item(s)","icon":"","icon_action":"main_plugin:home:menu_7439_0:141"}
                 else if (w.window == "4" && w.opcode == "action")
                 {
-                    SolvaviaBrowserObject browserObject = fastJSON.JSON.ToObject<SolvaviaIntermediateObject>(vox_string);
+                    SolvaviaBrowserObject browserObject = fastJSON.JSON.ToObject<SolvaviaIntermediateObject>(jsonLine);
                     if (!Browser.BrowserObjects.Contains(browserObject))
                     {
                         Browser.BrowserObjects.Add(browserObject);
@@ -864,12 +864,12 @@ namespace Solvavia
                 else if (w.window == "6")//{"window":"6","opcode":"action","text":"Volume","action":"home:room:volume"}
                 {
                     System.Console.WriteLine(
-                        JSON.Beautify(vox_string)
+                        JSON.Beautify(jsonLine)
                         );
                 }
                 else if (w.window == "7" && w.opcode == "slider") //{"window":"7","opcode":"slider","text":"Volume","action":"1:room:volume:set","pos":"40"}
                 {
-                    SolvaviaIntermediateSlider slider = fastJSON.JSON.ToObject<SolvaviaIntermediateSlider>(vox_string);
+                    SolvaviaIntermediateSlider slider = fastJSON.JSON.ToObject<SolvaviaIntermediateSlider>(jsonLine);
                     SolvaviaRoom room = RoomList.Find(r => r.Identifier.Equals(slider.action.Split(':').First()));
                     if (room != null)
                     {

@@ -610,19 +610,19 @@ namespace hs_client_solvavia
         internal List<Solvavia_ListeDataItem> getBrowseList(string icon, string icon_active)
         {
             List<Solvavia_ListeDataItem> result = new List<Solvavia_ListeDataItem>();
-            foreach (SolvaviaBrowserObject room in client.Browser.BrowserObjects)
+            foreach (SolvaviaBrowserObject browserObject in client.Browser.BrowserObjects)
             {
                 Solvavia_ListeDataItem item = new Solvavia_ListeDataItem();
                 
-                item.myText1 = room.Info;
-                item.myText2 = room.Name;
+                item.myText1 = browserObject.Info;
+                item.myText2 = browserObject.Name;
                 item.myActionIcon = icon;
-                if (room.IsPlaying)
+                if (browserObject.IsPlaying)
                 {
                     item.myActionIcon = icon_active;
                 }
-                item.myImageName = room.CoverURL;
-                item.Tag = room;
+                item.myImageName = browserObject.CoverURL;
+                item.Tag = browserObject;
                 result.Add(item);
             }
             return result;

@@ -10,9 +10,9 @@ namespace hs_client_solvavia
         private SolvaviaUser user;
         private bool isFilling;
 
-        internal SolvaviaSystemViewModel(AudioSystem vs)
+        internal SolvaviaSystemViewModel(AudioSystem audioSystem)
         {
-            solvaviaSystem = vs;
+            solvaviaSystem = audioSystem;
         }
 
         internal void AssignUser(SolvaviaUser u)

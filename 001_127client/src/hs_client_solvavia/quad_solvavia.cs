@@ -1221,8 +1221,8 @@ namespace hs_client_solvavia
         private void RegisterPlayer()
         {
             solvaviaSystem.RegisterCoverArtChanged(onCoverArtChanged);
-            solvaviaSystem.RegisterTitleChanged(onInfo1Changed);
-            solvaviaSystem.RegisterSubTitleChanged(onInfo2Changed);
+            solvaviaSystem.RegisterTitleChanged(onTitleChanged);
+            solvaviaSystem.RegisterSubTitleChanged(onSubTitleChanged);
             solvaviaSystem.RegisterBrowseListChanged(onBrowseListChanged);
             solvaviaSystem.RegisterIsPlayingChanged(onIsPlayingChanged);
             solvaviaSystem.RegisterIsShuffledChanged(onIsShuffleChanged);
@@ -1252,14 +1252,14 @@ namespace hs_client_solvavia
             solvaviaSystem.RegisterVolumeChanged(null);
         }
 
-        void onInfo1Changed(object sender, String info1)
+        void onTitleChanged(object sender, String title)
         {
-            textTitle._text = info1;
+            textTitle._text = title;
         }
 
-        void onInfo2Changed(object sender, String info2)
+        void onSubTitleChanged(object sender, String subTitle)
         {
-            textArtist._text = info2;
+            textArtist._text = subTitle;
         }
 
         void onCoverArtChanged(object sender, String url)

@@ -109,9 +109,9 @@ namespace hs_config_solvavia
             {
                 links.Add(ConfigChanged);
             }
-            foreach (CBaseItem data2 in this.items)
+            foreach (CBaseItem item in this.items)
             {
-                data2.GetLinks(ref links);
+                item.GetLinks(ref links);
             }
         }
 
